@@ -52,8 +52,7 @@ namespace PuntoExe.Patterns.PXTools.Helper
         /// </summary>
         public static string RemoveGuid(this string reference)
         {
-            Guid guid;
-            if (reference.Length > 36 && reference[36] == '-' && Guid.TryParse(reference.Substring(0, 36), out guid))
+            if (reference.Length > 36 && reference[36] == '-' && Guid.TryParse(reference.Substring(0, 36), out _))
             {
                 return reference.Substring(37);
             }
